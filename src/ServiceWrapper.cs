@@ -15,7 +15,10 @@ namespace KactusDiscovery
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
             EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
-            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+            ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
+            Channel = factory.CreateChannel();
+            // The factory lives as long as its channel: closing or aborting the channel releases it.
+            ((ICommunicationObject)Channel).Closed += (sender, e) => factory.Abort();
         }
     }
 }

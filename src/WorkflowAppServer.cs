@@ -660,8 +660,16 @@ namespace WorkflowClient
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new wrapper and replaces com. The previous channel is not closed
-            // here.
+            // Each call builds a new wrapper and replaces com. The previous channel is released
+            // first, the way Dispose does it, or aborted when its connection is already gone.
+            try
+            {
+                Dispose();
+            }
+            catch (Exception)
+            {
+                ((IClientChannel)com).Abort();
+            }
             ServiceWrapper<IWorkflowService> client = new ServiceWrapper<IWorkflowService>(valueA, valueB);
             com = client.Channel;
         }
