@@ -14,7 +14,7 @@ namespace WorkflowClient
         /// Call this before any other member so that the channel exists and reconnects can reuse
         /// these values.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string path);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

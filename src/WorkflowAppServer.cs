@@ -40,7 +40,7 @@ namespace WorkflowClient
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_path);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -53,8 +53,8 @@ namespace WorkflowClient
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_path;
 
         /// <summary>
         /// Catch order matters here. FaultException derives from CommunicationException, so it must
@@ -656,10 +656,10 @@ namespace WorkflowClient
         /// Must be called before any other member. It stores the endpoint values so that a
         /// reconnect can rebuild the channel the same way.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string path)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_path = path;
             // Each call builds a new wrapper and replaces com. The previous channel is released
             // first, the way Dispose does it, or aborted when its connection is already gone.
             try
@@ -670,7 +670,7 @@ namespace WorkflowClient
             {
                 ((IClientChannel)com).Abort();
             }
-            ServiceWrapper<IWorkflowService> client = new ServiceWrapper<IWorkflowService>(valueA, valueB);
+            ServiceWrapper<IWorkflowService> client = new ServiceWrapper<IWorkflowService>(server, path);
             com = client.Channel;
         }
 
