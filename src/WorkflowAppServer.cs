@@ -45,7 +45,7 @@ namespace WorkflowClient
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        #region IAppSEerver Members
+        #region IAppServer Members
         /// <summary>
         /// These keep the last login input and endpoint values so that InicializaServer can restore
         /// the session after a dropped connection.
@@ -326,7 +326,7 @@ namespace WorkflowClient
         }
 
         #endregion
-        #region IAppSEerver Members
+        #region IAppServer Members
 
         /// <summary>
         /// Login never reconnects or retries. InicializaServer calls this method itself, so a retry
