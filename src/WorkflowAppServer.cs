@@ -340,9 +340,8 @@ namespace WorkflowClient
                 // reconnects replay whatever was passed last.
                 g_data_in = p_data_in;
                 // The cast runs inside the try, so a non-array input surfaces as a COMException.
-                object[] DataIN = (object[])p_data_in;
                 object[] DataOut;
-                int liResult = com.ProgramLogin(DataIN, out DataOut, out p_txtError);
+                int liResult = com.ProgramLogin((object[])p_data_in, out DataOut, out p_txtError);
                 p_data_out = DataOut;
                 return liResult;
             }
@@ -499,12 +498,10 @@ namespace WorkflowClient
         /// </summary>
         public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
         {
-            object[] DataIn;
             object[] DataOut;
             try
             {
-                DataIn = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(DataIn, pStParams, pStTipUsua, pStCodUsua, out DataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out DataOut);
                 pDataOUT = DataOut;
             }
             catch (FaultException err)
@@ -515,10 +512,7 @@ namespace WorkflowClient
             {
                 //Se vuelven a instanciar los proxies
                 InicializaServer();
-                // The cast is repeated because DataIn is not definitely assigned in the catch
-                // block.
-                DataIn = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(DataIn, pStParams, pStTipUsua, pStCodUsua, out DataOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out DataOut);
                 pDataOUT = DataOut;
             }
             catch (TimeoutException exTimeout)
@@ -537,13 +531,9 @@ namespace WorkflowClient
         /// </summary>
         public int GenerarRMT(object pDataIN)
         {
-            object[] DataIN;
-            int retorno;
             try
             {
-                DataIN = (object[])pDataIN;
-                retorno = com.GenerarRMT(DataIN);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             #region catch
             catch (FaultException err)
@@ -554,9 +544,7 @@ namespace WorkflowClient
             {
                 //Se vuelven a instanciar los proxies
                 InicializaServer();
-                DataIN = (object[])pDataIN;
-                retorno = com.GenerarRMT(DataIN);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (TimeoutException exTimeout)
             {
@@ -576,11 +564,9 @@ namespace WorkflowClient
         /// </summary>
         public void AsignaEmpresa(object pDataIN)
         {
-            object[] DataIN;
             try
             {
-                DataIN = (object[])pDataIN;
-                com.AsignaEmpresa(DataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             #region catch
             catch (FaultException err)
@@ -591,8 +577,7 @@ namespace WorkflowClient
             {
                 //Se vuelven a instanciar los proxies
                 InicializaServer();
-                DataIN = (object[])pDataIN;
-                com.AsignaEmpresa(DataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (TimeoutException exTimeout)
             {
@@ -612,15 +597,13 @@ namespace WorkflowClient
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] DataIN;
             object[] DataOUT;
             int retorno;
             try
             {
                 // A non-array input throws InvalidCastException inside the try. The general catch
                 // reports it as a COMException.
-                DataIN = (object[])pDataIN;
-                retorno = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return retorno;
             }
@@ -633,8 +616,7 @@ namespace WorkflowClient
             {
                 //Se vuelven a instanciar los proxies
                 InicializaServer();
-                DataIN = (object[])pDataIN;
-                retorno = com.EjecutarSQL(DataIN, out DataOUT, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return retorno;
             }
@@ -670,8 +652,7 @@ namespace WorkflowClient
             {
                 ((IClientChannel)com).Abort();
             }
-            ServiceWrapper<IWorkflowService> client = new ServiceWrapper<IWorkflowService>(server, path);
-            com = client.Channel;
+            com = new ServiceWrapper<IWorkflowService>(server, path).Channel;
         }
 
         /// <summary>
