@@ -5,7 +5,7 @@ using Xunit;
 namespace WorkflowClient.Tests
 {
     /// <summary>
-    /// The jobs of ../shared/JOBS.md through WorkflowAppServer as the project joins it, against one
+    /// The library's jobs through WorkflowAppServer as the project joins it, against one
     /// stand-in server. Each test names its own provider, since records are shared by all sessions.
     /// </summary>
     public class WorkflowAppServerTests : IClassFixture<Servidor>
@@ -18,7 +18,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J1_ConnectsToTheNamedEndpoint_AndACallBeforeSetAppserverFails()
+        public void ConnectsToTheNamedEndpoint_AndACallBeforeSetAppserverFails()
         {
             WorkflowAppServer cliente = servidor.Cliente("ana");
             Assert.Equal("ana", ((object[])Generic(cliente, new object[0]))[0]);
@@ -27,7 +27,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J2_LoginReturnsTheServersCodeDataAndText()
+        public void LoginReturnsTheServersCodeDataAndText()
         {
             WorkflowAppServer cliente = servidor.Cliente(null);
             Assert.Equal(0, cliente.ProgramLogin(new object[] { "ana" }, out object datos, out string error));
@@ -41,7 +41,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J3_ReadCallsSendTheConvertedInputAndReturnTheServersAnswers()
+        public void ReadCallsSendTheConvertedInputAndReturnTheServersAnswers()
         {
             WorkflowAppServer cliente = servidor.Cliente("ana");
             object owner = null;
@@ -70,7 +70,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J4_WritesAreReadBack()
+        public void WritesAreReadBack()
         {
             WorkflowAppServer cliente = servidor.Cliente("ana");
             object owner = null;
@@ -84,7 +84,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J5_WorkflowCallsAnswerFromInputAndSession()
+        public void WorkflowCallsAnswerFromInputAndSession()
         {
             WorkflowAppServer cliente = servidor.Cliente("ana");
             cliente.AsignaEmpresa(new object[] { "EMP01" });
@@ -105,7 +105,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J6_ServerFaultBecomesComExceptionWithoutReconnect()
+        public void ServerFaultBecomesComExceptionWithoutReconnect()
         {
             // A reconnect would replay a login that was never made, and report the login's error.
             WorkflowAppServer cliente = servidor.Cliente(null);
@@ -114,7 +114,7 @@ namespace WorkflowClient.Tests
         }
 
         [Fact]
-        public void J9_DisposeClosesTheChannel_AndDoesNothingWithoutOne()
+        public void DisposeClosesTheChannel_AndDoesNothingWithoutOne()
         {
             new WorkflowAppServer().Dispose();
             WorkflowAppServer cliente = servidor.Cliente("ana");
@@ -135,7 +135,7 @@ namespace WorkflowClient.Tests
     public class ReconnectTests
     {
         [Fact]
-        public void J7_DroppedConnectionReplaysTheLastLoginAndRetries()
+        public void DroppedConnectionReplaysTheLastLoginAndRetries()
         {
             using Servidor servidor = new Servidor();
             WorkflowAppServer cliente = servidor.Cliente("ana");
@@ -156,7 +156,7 @@ namespace WorkflowClient.Tests
     public class TimeoutTests
     {
         [Fact]
-        public void J8_UnansweredCallEndsInSessionExpired()
+        public void UnansweredCallEndsInSessionExpired()
         {
             using Servidor servidor = new Servidor();
             WorkflowAppServer cliente = servidor.Cliente("ana");
